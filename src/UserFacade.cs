@@ -727,7 +727,7 @@ namespace Encore.BL.Security
         /// Creates a user with the following parameters. This method is not wise to use for general purpose users
         /// as roles may be set incorrectly.  Use this method only with caution.
         /// </summary>
-        public void AddUser(Person clinician, ref UserPersonProfile clinicianUser, string password, List<EDI.DataContainers.EncoreRoleType> userRoles, bool active, string externalID)
+        public void AddUser(Person clinician, ref UserPersonProfile clinicianUser, string password, List<EncoreRoleType> userRoles, bool active, string externalID)
         {
             this.iuda.AddUser(clinician, ref clinicianUser, password, userRoles, active, externalID);
         }
