@@ -710,10 +710,10 @@ namespace Encore.BL.Security
 
             bool doesRoleAExistInB = false;
 
-            foreach (EncorePersonRole bRole in roleListB)
+            foreach (EncorePersonRole aRole in roleListA)
             {
                 doesRoleAExistInB = false;
-                foreach (EncorePersonRole aRole in roleListA)
+                foreach (EncorePersonRole bRole in roleListB)
                 {
                     if (bRole.RoleType == aRole.RoleType)
                     {
@@ -722,7 +722,7 @@ namespace Encore.BL.Security
                     }
                 }
                 if (!doesRoleAExistInB)
-                    returnVal.Add(bRole);
+                    returnVal.Add(aRole);
             }
 
             return returnVal;
