@@ -914,6 +914,8 @@ namespace Encore.BL.Security
             string _allowedChars = "abcdefghijkmnopqrstuvwxyz23456789";
 
             char[] chars = _allowedChars.ToCharArray();
+            // The letters stand before the digits; the first character is a letter, so that the password has one.
+            int letterCount = _allowedChars.IndexOf('2');
 
             StringBuilder builder = new StringBuilder();
             builder.Capacity = PasswordLength;
@@ -926,7 +928,7 @@ namespace Encore.BL.Security
                     builder.Append(NextSecureInt(2, 9).ToString());
                 }
 
-                builder.Append(chars[NextSecureInt(0, chars.GetUpperBound(0) + 1)]);
+                builder.Append(chars[NextSecureInt(0, i == 0 ? letterCount : chars.GetUpperBound(0) + 1)]);
             }
 
             if (builder != null)
