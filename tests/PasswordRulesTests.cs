@@ -1,19 +1,14 @@
-using System.Linq;
 using Encore.BL.Security;
 using Encore.DataContainers.People;
 using Encore.Validation;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Xunit;
+using static Encore.BL.Security.Tests.JobTest;
 
 namespace Encore.BL.Security.Tests
 {
     public class PasswordRulesTests
     {
-        private static string[] Messages(ValidationResults results)
-        {
-            return results.Select(r => r.Message).ToArray();
-        }
-
         [Fact]
         public void StandardRulesNeedAPasswordOfTheFormatConfirmed()
         {
