@@ -477,13 +477,13 @@ namespace Encore.BL.Security
 
             bool is_new_password = false;
             byte[] password = null;
-            bool update_password = true;
+            bool update_password = false;
             bool is_password_match = false;
             #endregion
             // If the username did not change, then this may be a case of just an update, but there is 
             // a chance that the password might not be the same.  But if the username did in fact change
-            // then the user may have changed their password as well, thus we need to periodically expire
-            // their password.  Hence the code block below.
+            // then the user may have changed their password as well.  A new password that another user set
+            // is expired, so that the user picks their own at the next sign-in.  Hence the code block below.
             ValidationResults results;
 
             if (string.IsNullOrEmpty(newProfile.Password) && String.IsNullOrEmpty(confirmPwd))

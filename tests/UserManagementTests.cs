@@ -105,6 +105,12 @@ namespace Encore.BL.Security.Tests
 
             user.Password = Password;
             Assert.Equal(new[] { "errPasswordExistsInHistory" }, Messages(Users.UpdateUser(user, "ajones", Password, false)));
+
+            // A user who sets their own new password keeps it unexpired.
+            SignIn("ajones");
+            user.Password = "pass321";
+            Assert.True(Users.UpdateUser(user, "ajones", "pass321", false).IsValid);
+            Assert.False(Store.IsPasswordExpired("ajones"));
         }
 
         [Fact]
