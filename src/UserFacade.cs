@@ -246,7 +246,7 @@ namespace Encore.BL.Security
                 results = SecurityFacade_OLD.IsPasswordValid(newProfile.Password, confirmPwd);
                 if (results.IsValid)
                 {
-                    if (this.IsPasswordInHistory(newProfile.Username, newProfile.Password) == true)
+                    if (this.IsPasswordInHistory(originalUsername, newProfile.Password) == true)
                     {
                         results.AddResult(new ValidationResult("errPasswordExistsInHistory", newProfile.Password, null, null, null));
                         return results;

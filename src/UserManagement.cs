@@ -497,7 +497,7 @@ namespace Encore.BL.Security
                 results = IsPasswordValid(newProfile.Password, confirmPwd, originalUsername, enhancedPasswordEnabled);
                 if (results.IsValid)
                 {
-                    if (IsPasswordInHistory(newProfile.Username, newProfile.Password))
+                    if (IsPasswordInHistory(originalUsername, newProfile.Password))
                     {
                         results.AddResult(new ValidationResult(errPasswordExistsInHistory, newProfile.Password, errPasswordExistsInHistory, null, null));
                         return results;
