@@ -577,7 +577,7 @@ namespace Encore.BL.Security
                     {
                         // Expire the old password, which will indicate the user that its password did
                         // actually expire.
-                        _isda.ExpirePassword(originalUsername);
+                        _isda.ExpirePassword(newProfile.Username);
                     }
 
                     // Determine the differences in the user profiles to log in the audit trail

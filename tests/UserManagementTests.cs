@@ -106,11 +106,17 @@ namespace Encore.BL.Security.Tests
             user.Password = Password;
             Assert.Equal(new[] { "errPasswordExistsInHistory" }, Messages(Users.UpdateUser(user, "ajones", Password, false)));
 
+            // Renamed with a new password: expired under the new name.
+            user.Username = "ajones2";
+            user.Password = "pass654";
+            Assert.True(Users.UpdateUser(user, "ajones", "pass654", false).IsValid);
+            Assert.True(Store.IsPasswordExpired("ajones2"));
+
             // A user who sets their own new password keeps it unexpired.
-            SignIn("ajones");
+            SignIn("ajones2");
             user.Password = "pass321";
-            Assert.True(Users.UpdateUser(user, "ajones", "pass321", false).IsValid);
-            Assert.False(Store.IsPasswordExpired("ajones"));
+            Assert.True(Users.UpdateUser(user, "ajones2", "pass321", false).IsValid);
+            Assert.False(Store.IsPasswordExpired("ajones2"));
         }
 
         [Fact]
