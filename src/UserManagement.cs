@@ -1250,7 +1250,7 @@ namespace Encore.BL.Security
             catch (System.Exception e)
             {
                 returnVal = false;
-                Log.LogError("Could not save user preference to either identity or database for user: " + userId, e.InnerException, GetType());
+                Log.LogError("Could not save user preference to either identity or database for user: " + userId, e, GetType());
             }
 
             return returnVal;
