@@ -670,22 +670,22 @@ namespace Encore.BL.Security
                 AuditBL.LogAudit(UserAction.AdminLockedUser, companyID, officeId, userId, 0,string.Empty);
             }
 
-            bool isActive = false, isNowActive = false;
+            bool wasInactive = false, isNowInactive = false;
             if (oldProfile.Status == UserStatus.Inactive) // user is inactive
-                isActive = true;
+                wasInactive = true;
             else
-                isActive = false;
+                wasInactive = false;
 
             if (newProfile.Status == UserStatus.Inactive) // user is inactive
-                isNowActive = true;
+                isNowInactive = true;
             else
-                isNowActive = false;
+                isNowInactive = false;
 
-            if (isActive == true && isNowActive == false)
+            if (wasInactive == true && isNowInactive == false)
                 AuditBL.LogAudit(UserAction.AcceptedLicenseAgreement, companyID, officeId, userId, 0, string.Empty);
-            if (isActive == false)
+            if (wasInactive == false)
             {
-                if (isNowActive == true)
+                if (isNowInactive == true)
                     AuditBL.LogAudit(UserAction.RescindedLicenseAgreement, companyID, officeId, userId, 0, string.Empty);
 
             }
