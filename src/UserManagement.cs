@@ -278,8 +278,8 @@ namespace Encore.BL.Security
 
         public static int GetCurrentUserId()
         {
-            EncoreIdentity i = (EncoreIdentity)Thread.CurrentPrincipal.Identity;
-            return i.UserId;
+            EncoreIdentity identity = (EncoreIdentity)Thread.CurrentPrincipal.Identity;
+            return identity.UserId;
         }
 
         /// <summary>
@@ -1028,8 +1028,8 @@ namespace Encore.BL.Security
 
 
             // Validate Password format
-            PasswordFormatValidator mc = new PasswordFormatValidator();
-            mc.Validate(newPassword, results);
+            PasswordFormatValidator pwdFormatVal = new PasswordFormatValidator();
+            pwdFormatVal.Validate(newPassword, results);
 
             // Test to see whether new matches confirm
             if (newPassword != newPasswordConfirm)
