@@ -204,7 +204,7 @@ namespace Encore.BL.Security
         /// <returns>physicians</returns>
         public List<Physician> GetPhysicians(int companyId)
         {
-            List<Physician> list = (List<Physician>)this.iuda.GetPhysicians(companyId);
+            List<Physician> list = this.iuda.GetPhysicians(companyId);
             return list;
         }
 
