@@ -365,7 +365,7 @@ namespace Encore.BL.Security
                 {
                     results.AddResult(new ValidationResult("errUserNameExists", profile.Username, null, null, null));
                 }
-                else if (!this.iuda.CreateUserPerson(profile, -1))
+                else if (!this.iuda.CreateUserPerson(profile, UserManagement.immediatePwdExpiration))
                 {
                     results.AddResult(new ValidationResult("errUserCantCreate", profile.Username, null, null, null));
                 }
